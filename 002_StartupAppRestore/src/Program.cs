@@ -15,7 +15,7 @@ namespace StartupAppRestore
     class Program
     {       
         #region Constants definition
-        private const string str_WorkingFolder = "CareCenter\\TuneUp";
+        private static readonly string str_WorkingFolder = Path.Combine("CareCenter", "TuneUp");
 
         public static class ConfigSectionName
         {
@@ -509,7 +509,7 @@ namespace StartupAppRestore
         {
             string str_dir = string.Empty;
 
-            str_dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"alririo\CareCenter\TuneUp");
+            str_dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "alririo", "CareCenter", "TuneUp");
 
             return str_dir;
         }
@@ -551,8 +551,8 @@ namespace StartupAppRestore
 
                 foreach (DirectoryInfo userFolder in userFolders)
                 {
-                    string userProfilePath = string.Format(@"{0}\AppData\Local\{1}", userFolder.FullName, str_WorkingFolder);
-                    string configPath = Path.Combine(userProfilePath, @"Config\LocalConfig.ini");
+                    string userProfilePath = Path.Combine(userFolder.FullName, "AppData", "Local", str_WorkingFolder);
+                    string configPath = Path.Combine(userProfilePath, "Config", "LocalConfig.ini");
                     if (File.Exists(configPath))
                     {
                         if (!userFolder.FullName.Equals(currUserProFilePath))
@@ -567,7 +567,7 @@ namespace StartupAppRestore
                     }
                     DeleteFilesFolders(FolderType.Users, Path.GetDirectoryName(userProfilePath));
 
-                    string subPath = string.Format(@"{0}\AppData\Roaming\CareCenter", userFolder.FullName);
+                    string subPath = Path.Combine(userFolder.FullName, "AppData", "Roaming", "CareCenter");
                     DeleteFilesFolders(FolderType.Users, subPath);
                 }
 
