@@ -102,6 +102,47 @@ namespace Tests
             }
         }
 
+        // A user's config restores no machine-wide entry, and one that finds no hive for its user
+        // writes nowhere else and is kept.
+        [Fact]
+        public void UsersConfigRestoresOnlyIntoItsOwnUser()
+        {
+            using (var box = new Sandbox())
+            {
+                string users = Path.GetDirectoryName(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile));
+                string[] names = { "other", "stranger", "away" };
+                string[] types = { "Reg_HKLMRun", "Reg_HKCURun", "Reg_HKCURun" };
+                string[] configs = new string[names.Length];
+                try
+                {
+                    string app = box.Write("app.exe");
+                    Sandbox.SetValue(Registry.LocalMachine, @"SOFTWARE\Microsoft\Windows NT\CurrentVersion\ProfileList\" + Sid, "ProfileImagePath", Path.Combine(users, "other"));
+                    Sandbox.SetValue(Registry.LocalMachine, @"SOFTWARE\Microsoft\Windows NT\CurrentVersion\ProfileList\S-1-5-21-1002", "ProfileImagePath", Path.Combine(users, "away"));
+                    Registry.CurrentUser.CreateSubKey(RunKey).Dispose();
+                    Registry.LocalMachine.CreateSubKey(RunKey).Dispose();
+                    Registry.Users.CreateSubKey(Sid + @"\" + RunKey).Dispose();
+                    for (int i = 0; i < names.Length; i++)
+                    {
+                        configs[i] = box.Write(Path.Combine(users, names[i], "AppData", "Local", "CareCenter", "TuneUp", "Config", "LocalConfig.ini"), Entry(names[i], app, types[i], "Disable", names[i] + ".exe"));
+                    }
+
+                    box.Run(Exe);
+
+                    Assert.Null(Sandbox.GetValue(Registry.LocalMachine, RunKey, "other"));
+                    Assert.Null(Sandbox.GetValue(Registry.CurrentUser, RunKey, "stranger"));
+                    Assert.True(File.Exists(configs[1]));
+                    Assert.True(File.Exists(configs[2]));
+                }
+                finally
+                {
+                    foreach (string name in names)
+                    {
+                        Directory.Delete(Path.Combine(users, name), true);
+                    }
+                }
+            }
+        }
+
         [Theory]
         [InlineData("pt-BR", "Aplicativos de inicialização")]
         [InlineData("nb-NO", "Oppstartsapplikasjoner")]

@@ -82,38 +82,40 @@ class Program
         protected static Brand GetBrandMetadata()
         {
             
-            var regKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\OEM\MetaData");
-            if (regKey == null)
-                return  Brand.Other;
+            using (var regKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\OEM\MetaData"))
+            {
+                if (regKey == null)
+                    return  Brand.Other;
 
-            // A missing value returns Other before the cast. A non-string value makes "as" yield
-            // null, and ToLowerInvariant then throws; nothing here catches that.
-            if (regKey.GetValue("Brand") == null)
-                return  Brand.Other;
+                // A missing value returns Other before the cast. A non-string value makes "as" yield
+                // null, and ToLowerInvariant then throws; nothing here catches that.
+                if (regKey.GetValue("Brand") == null)
+                    return  Brand.Other;
 
-            var brand = regKey.GetValue("Brand") as string;
-            brand = brand.ToLowerInvariant();
-            if (brand.IndexOf("alririo") != -1)
-            {
-                return  Brand.Alririo;
+                var brand = regKey.GetValue("Brand") as string;
+                brand = brand.ToLowerInvariant();
+                if (brand.IndexOf("alririo") != -1)
+                {
+                    return  Brand.Alririo;
+                }
+                else if (brand.IndexOf("gateway") != -1)
+                {
+                    return  Brand.Gateway;
+                }
+                else if (brand.IndexOf("packard") != -1)
+                {
+                    return  Brand.PackardBell;
+                }
+                else if (brand.IndexOf("emachines") != -1)
+                {
+                    return  Brand.EMachine;
+                }
+                else if (brand.IndexOf("founder") != -1)
+                {
+                    return  Brand.Founder;
+                }
+                return Brand.Other;
             }
-            else if (brand.IndexOf("gateway") != -1)
-            {
-                return  Brand.Gateway;
-            }
-            else if (brand.IndexOf("packard") != -1)
-            {
-                return  Brand.PackardBell;
-            }
-            else if (brand.IndexOf("emachines") != -1)
-            {
-                return  Brand.EMachine;
-            }
-            else if (brand.IndexOf("founder") != -1)
-            {
-                return  Brand.Founder;
-            }
-            return Brand.Other;
         }
         protected static Brand GetBrandWMI()
         {
@@ -177,9 +179,9 @@ class Program
                         case 0:
                             return WindowsOS.Windows95;
                         case 10:
-                            // This tells Windows 98 and 98 SE apart by the revision number 2222
+                            // This tells Windows 98 and 98 SE apart by the build number 2222
                             // under version 4.10.
-                            return  (OSVersion.Version.Revision == 2222) ? WindowsOS.Windows98SE : WindowsOS.Windows98;
+                            return  (OSVersion.Version.Build == 2222) ? WindowsOS.Windows98SE : WindowsOS.Windows98;
                         case 90:
                             return WindowsOS.WindowsME;
                     }
@@ -561,6 +563,7 @@ class Program
             p.StartInfo.Arguments = "/Delete /TN  \"ACC\" /F";
             p.Start();
             p.WaitForExit();
+            p.Close();
 
             Process p1 = new Process();
             p1.StartInfo.FileName = "SCHTASKS.exe";
@@ -568,6 +571,7 @@ class Program
             p1.StartInfo.Arguments = "/Delete /TN  \"ACCAgent\" /F";
             p1.Start();
             p1.WaitForExit();
+            p1.Close();
 
             Process p2 = new Process();
             p2.StartInfo.FileName = "SCHTASKS.exe";
@@ -575,6 +579,7 @@ class Program
             p2.StartInfo.Arguments = "/Delete /TN  \"ACC_SelfUpgrade\" /F";
             p2.Start();
             p2.WaitForExit();
+            p2.Close();
 
             Process p3 = new Process();
             p3.StartInfo.FileName = "SCHTASKS.exe";
@@ -582,6 +587,7 @@ class Program
             p3.StartInfo.Arguments = "/Delete /TN  \"Upgrade Alririo Care Center Application\" /F";
             p3.Start();
             p3.WaitForExit();
+            p3.Close();
 
             Process p4 = new Process();
             p4.StartInfo.FileName = "SCHTASKS.exe";
@@ -589,6 +595,7 @@ class Program
             p4.StartInfo.Arguments = "/Delete /TN  \"ACCBackgroundApplication\" /F";
             p4.Start();
             p4.WaitForExit();
+            p4.Close();
 
             Process p5 = new Process();
             p5.StartInfo.FileName = "SCHTASKS.exe";
@@ -596,6 +603,7 @@ class Program
             p5.StartInfo.Arguments = "/Delete /TN  \"ACC Feedback Enhance\" /F";
             p5.Start();
             p5.WaitForExit();
+            p5.Close();
         }
 
 

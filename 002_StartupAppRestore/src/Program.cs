@@ -210,6 +210,7 @@ namespace StartupAppRestore
             //
 
             List<string> str_sectionNames = GetAllINISectionEnumerate(strConfigFullPath);
+            bool isRestored = true;
             
             for (int i = 0; i < str_sectionNames.Count(); i++)
             {
@@ -232,7 +233,7 @@ namespace StartupAppRestore
 
                     if (isReset)
                     {
-                        EnableConfig(str_sectionNames[i], strConfigFullPath, strUserProfilePath, strUserSID);
+                        isRestored &= EnableConfig(str_sectionNames[i], strConfigFullPath, strUserProfilePath, strUserSID);
                     }
 
                     //
@@ -245,7 +246,7 @@ namespace StartupAppRestore
                 }
                 catch (Exception) { continue; }
             }
-            return true;
+            return isRestored;
         }
 
         #region INI setting operations
@@ -282,6 +283,9 @@ namespace StartupAppRestore
             //convert to type RegistryValueKind via string
             RegistryValueKind enum_RegValueType = (RegistryValueKind)Enum.Parse(typeof(RegistryValueKind), str_regValueType.ToString(), true);
 
+            //A user's own config restores only that user's entries, never machine-wide ones
+            if (strUserProfilePath != "" && enum_StartupType != StartupType.Reg_HKCURun && enum_StartupType != StartupType.FolderAppdata)
+                return false;
 
             
             RegistryKey _regSub = null;
@@ -304,7 +308,7 @@ namespace StartupAppRestore
 
                         // Verify setting
                         Object objHKCUgetValue;
-                        objHKCUgetValue = _regSub.GetValue(str_aliasName.ToString());
+                        objHKCUgetValue = _regSub.GetValue(str_aliasName.ToString(), null, RegistryValueOptions.DoNotExpandEnvironmentNames);
                         if (objHKCUgetValue.ToString().Equals(str_commandData.ToString(), StringComparison.CurrentCultureIgnoreCase) == false) return false;
 
                         _regSub.Close();
@@ -320,7 +324,7 @@ namespace StartupAppRestore
                             HKLM32Reg.SetValue(str_aliasName.ToString(), str_commandData.ToString(), enum_RegValueType);
 
                             // Verify setting
-                            Object objHKLMgetValue = HKLM32Reg.GetValue(str_aliasName.ToString());
+                            Object objHKLMgetValue = HKLM32Reg.GetValue(str_aliasName.ToString(), null, RegistryValueOptions.DoNotExpandEnvironmentNames);
                             if (objHKLMgetValue.ToString().Equals(str_commandData.ToString(), StringComparison.CurrentCultureIgnoreCase) == false) return false;
                         }
                         break;
@@ -332,7 +336,7 @@ namespace StartupAppRestore
                             HKLMWow6432Reg.SetValue(str_aliasName.ToString(), str_commandData.ToString(), enum_RegValueType);
 
                             // Verify setting
-                            Object objHKLMgetValue = HKLMWow6432Reg.GetValue(str_aliasName.ToString());
+                            Object objHKLMgetValue = HKLMWow6432Reg.GetValue(str_aliasName.ToString(), null, RegistryValueOptions.DoNotExpandEnvironmentNames);
                             if (objHKLMgetValue.ToString().Equals(str_commandData.ToString(), StringComparison.CurrentCultureIgnoreCase) == false) return false;
                         }
                         break;
@@ -435,6 +439,11 @@ namespace StartupAppRestore
                 }
             }
             catch { return false; }
+            finally
+            {
+                if (_regSub != null)
+                    _regSub.Close();
+            }
             
             //
             //Remove user profile informaiton from config ini file
@@ -553,19 +562,23 @@ namespace StartupAppRestore
                 {
                     string userProfilePath = Path.Combine(userFolder.FullName, "AppData", "Local", str_WorkingFolder);
                     string configPath = Path.Combine(userProfilePath, "Config", "LocalConfig.ini");
+                    bool isRestored = true;
                     if (File.Exists(configPath))
                     {
                         if (!userFolder.FullName.Equals(currUserProFilePath))
                         {
+                            //A user with no profile list entry has no hive to restore into
                             string strSID = GetSID(userFolder.FullName, reg);
-                            RestoreINIFileSetting(configPath, isReset, userFolder.FullName, strSID);
+                            isRestored = strSID != "" && RestoreINIFileSetting(configPath, isReset, userFolder.FullName, strSID);
                         }
                         else
                         {
-                            RestoreINIFileSetting(configPath, isReset, userFolder.FullName);
+                            isRestored = RestoreINIFileSetting(configPath, isReset, userFolder.FullName);
                         }
                     }
-                    DeleteFilesFolders(FolderType.Users, Path.GetDirectoryName(userProfilePath));
+                    //Keep the config of a user whose entries were not all restored
+                    if (isRestored)
+                        DeleteFilesFolders(FolderType.Users, Path.GetDirectoryName(userProfilePath));
 
                     string subPath = Path.Combine(userFolder.FullName, "AppData", "Roaming", "CareCenter");
                     DeleteFilesFolders(FolderType.Users, subPath);
@@ -585,12 +598,14 @@ namespace StartupAppRestore
             {
                 try
                 {
-                    RegistryKey regSub = regkeybase.OpenSubKey(subKeyNames[i], false);
-                    object oValue = regSub.GetValue("ProfileImagePath");
-                    if (strUserFolderPath.Equals(oValue.ToString(), StringComparison.CurrentCultureIgnoreCase))
+                    using (RegistryKey regSub = regkeybase.OpenSubKey(subKeyNames[i], false))
                     {
-                        strSID = subKeyNames[i];
-                        break;
+                        object oValue = regSub.GetValue("ProfileImagePath");
+                        if (strUserFolderPath.Equals(oValue.ToString(), StringComparison.CurrentCultureIgnoreCase))
+                        {
+                            strSID = subKeyNames[i];
+                            break;
+                        }
                     }
                 }
                 catch { continue; }
