@@ -28,7 +28,7 @@ namespace Tests
             box.Write(Path.Combine(screenShots, "shot.png"));
             string upgrade = Path.GetDirectoryName(box.Write(Path.Combine(box.Work, @"C:\ProgramData\OEM\UpgradeTool\CareCenter_v4", "setup.exe")));
 
-            string output = box.Run(Path.Combine("001_ClearData", "bin", "Debug", "net48", "ClearData.exe"));
+            string output = box.Run(Path.Combine("ClearData", "bin", "Debug", "net48", "ClearData.exe"));
 
             foreach (string task in OwnTasks)
             {

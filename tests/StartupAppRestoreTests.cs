@@ -12,7 +12,7 @@ namespace Tests
     {
         private const string RunKey = @"Software\Microsoft\Windows\CurrentVersion\Run";
         private const string Sid = "S-1-5-21-1001";
-        private static readonly string Exe = Path.Combine("002_StartupAppRestore", "bin", "Debug", "net48", "StartupAppRestore.exe");
+        private static readonly string Exe = Path.Combine("StartupAppRestore", "bin", "Debug", "net48", "StartupAppRestore.exe");
         private static readonly string CommonFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "alririo");
 
         private static string Entry(string alias, string filePath, string startupType, string action, string command = "")
