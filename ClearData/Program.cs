@@ -74,8 +74,7 @@ class Program
            // to WMI.
            if (brand != Brand.Other)
                            return brand;
-           brand = GetBrandWMI();
-           return brand;
+           return GetBrandWMI();
 
         }
 
@@ -224,10 +223,8 @@ class Program
         }
         static void Main(string[] args)
         {
-            Brand brand = Brand.Unknown;
-            WindowsOS windowsOS = WindowsOS.Unknown;
-            brand = GetBrand();
-            windowsOS = GetWindowsOS();
+            Brand brand = GetBrand();
+            WindowsOS windowsOS = GetWindowsOS();
             // Only these three brands get the per-brand clean-up. Every brand, including Unknown,
             // still gets the task, screenshot and upgrade-folder clean-up below.
             if (brand == Brand.Alririo)
@@ -301,20 +298,20 @@ class Program
             {
                 // This walks up one level from the CareCenter_v4 path to its parent; the next step
                 // walks up one more.
-                string altProfile = Path.GetDirectoryName(@"C:\ProgramData\OEM\UpgradeTool\CareCenter_v4");
+                string upgradeToolFolder = Path.GetDirectoryName(@"C:\ProgramData\OEM\UpgradeTool\CareCenter_v4");
                 // The parent folder is removed only when it has no subfolders. Loose files in it
                 // do not stop the recursive delete.
-                if (Directory.Exists(altProfile) && !Directory.EnumerateDirectories(altProfile).Any())
+                if (Directory.Exists(upgradeToolFolder) && !Directory.EnumerateDirectories(upgradeToolFolder).Any())
                 {
-                    Directory.Delete(altProfile, true);
+                    Directory.Delete(upgradeToolFolder, true);
                 }
 
-                string altFolder = Path.GetDirectoryName(altProfile);
+                string oemFolder = Path.GetDirectoryName(upgradeToolFolder);
                 // The grandparent is removed only when it has no entries at all, so other vendor
                 // data under it is kept.
-                if (Directory.Exists(altFolder) && !Directory.EnumerateFileSystemEntries(altFolder).Any())
+                if (Directory.Exists(oemFolder) && !Directory.EnumerateFileSystemEntries(oemFolder).Any())
                 {
-                    Directory.Delete(altFolder, true);
+                    Directory.Delete(oemFolder, true);
                 }
             }
             catch (Exception ex)
@@ -666,7 +663,7 @@ class Program
                 installedFolder = new DirectoryInfo(Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), brand.ToString(),"Care Center"));
             }
             if (enabled)
-                sw.WriteLine(installedFolder.FullName.ToString());
+                sw.WriteLine(installedFolder.FullName);
             if (installedFolder.Exists)
             {
                 if (enabled)
