@@ -125,13 +125,13 @@ namespace StartupAppRestore
             NativeWindow window=new NativeWindow();
             try
             {
-                var allwindows = Process.GetProcessesByName("msiexec");
+                var msiProcesses = Process.GetProcessesByName("msiexec");
 
-                for (int i = 0; i < allwindows.Count(); i++)
+                for (int i = 0; i < msiProcesses.Count(); i++)
 			    {
-                    if (allwindows[i].MainWindowHandle == IntPtr.Zero)
+                    if (msiProcesses[i].MainWindowHandle == IntPtr.Zero)
                     {
-                        Console.WriteLine(allwindows[i].ProcessName);
+                        Console.WriteLine(msiProcesses[i].ProcessName);
                     }
 			    }
 
@@ -307,8 +307,7 @@ namespace StartupAppRestore
 
 
                         // Verify setting
-                        Object objHKCUgetValue;
-                        objHKCUgetValue = _regSub.GetValue(str_aliasName.ToString(), null, RegistryValueOptions.DoNotExpandEnvironmentNames);
+                        Object objHKCUgetValue = _regSub.GetValue(str_aliasName.ToString(), null, RegistryValueOptions.DoNotExpandEnvironmentNames);
                         if (objHKCUgetValue.ToString().Equals(str_commandData.ToString(), StringComparison.CurrentCultureIgnoreCase) == false) return false;
 
                         _regSub.Close();
@@ -319,12 +318,12 @@ namespace StartupAppRestore
 
                     case StartupType.Reg_HKLMRun:
 
-                        using (RegistryKey HKLM32Reg = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).OpenSubKey(Constants.str_RegRun, true))
+                        using (RegistryKey HKLMReg = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).OpenSubKey(Constants.str_RegRun, true))
                         {
-                            HKLM32Reg.SetValue(str_aliasName.ToString(), str_commandData.ToString(), enum_RegValueType);
+                            HKLMReg.SetValue(str_aliasName.ToString(), str_commandData.ToString(), enum_RegValueType);
 
                             // Verify setting
-                            Object objHKLMgetValue = HKLM32Reg.GetValue(str_aliasName.ToString(), null, RegistryValueOptions.DoNotExpandEnvironmentNames);
+                            Object objHKLMgetValue = HKLMReg.GetValue(str_aliasName.ToString(), null, RegistryValueOptions.DoNotExpandEnvironmentNames);
                             if (objHKLMgetValue.ToString().Equals(str_commandData.ToString(), StringComparison.CurrentCultureIgnoreCase) == false) return false;
                         }
                         break;
@@ -516,32 +515,22 @@ namespace StartupAppRestore
         #region Get special ebox path
         private static string GetTuneUpCommonWorkFolder()
         {
-            string str_dir = string.Empty;
-
-            str_dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "alririo", "CareCenter", "TuneUp");
-
-            return str_dir;
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "alririo", "CareCenter", "TuneUp");
         }
 
         private static string GetTuneUpCommonConfigFolder()
         {
-            string str_dir = string.Empty;
-            str_dir = Path.Combine(GetTuneUpCommonWorkFolder(), "Config");
-            return str_dir;
+            return Path.Combine(GetTuneUpCommonWorkFolder(), "Config");
         }
 
         private static string GetTuneUpUserConfigFolder()
         {
-            string str_dir = string.Empty;
-            str_dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"CareCenter\TuneUp\Config");
-            return str_dir;
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"CareCenter\TuneUp\Config");
         }
 
         private static string GetRoamingCareCenterFolder()
         {
-            string str_dir = string.Empty;
-            str_dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"CareCenter");
-            return str_dir;
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"CareCenter");
         }
         #endregion
 
@@ -549,8 +538,8 @@ namespace StartupAppRestore
         {
             try
             {
-                string currUserProFilePath = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
-                string currUsersPath = Path.GetDirectoryName(currUserProFilePath);
+                string currUserProfilePath = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+                string currUsersPath = Path.GetDirectoryName(currUserProfilePath);
                 if (!Directory.Exists(currUsersPath))
                     return false;
                 DirectoryInfo UsersInfo = new DirectoryInfo(currUsersPath);
@@ -560,12 +549,12 @@ namespace StartupAppRestore
 
                 foreach (DirectoryInfo userFolder in userFolders)
                 {
-                    string userProfilePath = Path.Combine(userFolder.FullName, "AppData", "Local", str_WorkingFolder);
-                    string configPath = Path.Combine(userProfilePath, "Config", "LocalConfig.ini");
+                    string userWorkFolder = Path.Combine(userFolder.FullName, "AppData", "Local", str_WorkingFolder);
+                    string configPath = Path.Combine(userWorkFolder, "Config", "LocalConfig.ini");
                     bool isRestored = true;
                     if (File.Exists(configPath))
                     {
-                        if (!userFolder.FullName.Equals(currUserProFilePath))
+                        if (!userFolder.FullName.Equals(currUserProfilePath))
                         {
                             //A user with no profile list entry has no hive to restore into
                             string strSID = GetSID(userFolder.FullName, reg);
@@ -578,7 +567,7 @@ namespace StartupAppRestore
                     }
                     //Keep the config of a user whose entries were not all restored
                     if (isRestored)
-                        DeleteFilesFolders(FolderType.Users, Path.GetDirectoryName(userProfilePath));
+                        DeleteFilesFolders(FolderType.Users, Path.GetDirectoryName(userWorkFolder));
 
                     string subPath = Path.Combine(userFolder.FullName, "AppData", "Roaming", "CareCenter");
                     DeleteFilesFolders(FolderType.Users, subPath);
